@@ -233,6 +233,12 @@ static int rb_handle_get_ii(int handle, int key) {
     int slot = rb_handle_lookup(handle); if (slot < 0 || rb_handle_states[slot].type != RB_HANDLE_INTEGER_INTEGER) return 0;
     int index = rb_handle_integer_key_index(slot, key); return index < 0 ? 0 : rb_handle_states[slot].records[index].value_integer;
 }
+static int rb_handle_has_string(int handle, const char *key) {
+    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_STRING_STRING || rb_handle_states[slot].type == RB_HANDLE_STRING_INTEGER) && rb_handle_key_index(slot, key) >= 0;
+}
+static int rb_handle_has_integer(int handle, int key) {
+    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_INTEGER_STRING || rb_handle_states[slot].type == RB_HANDLE_INTEGER_INTEGER) && rb_handle_integer_key_index(slot, key) >= 0;
+}
 static int rb_handle_get_ss_copy(int handle, const char *key, char *output, size_t capacity) {
     if (!output || capacity == 0) return 0; const char *value = rb_handle_get_ss(handle, key); size_t length = strlen(value);
     if (length >= capacity) { output[0] = 0; return 0; } memcpy(output, value, length + 1); return rb_handle_has_string(handle, key);
@@ -248,12 +254,6 @@ static int rb_handle_delete_string(int handle, const char *key) {
 static int rb_handle_delete_integer(int handle, int key) {
     int slot = rb_handle_lookup(handle); if (slot < 0 || (rb_handle_states[slot].type != RB_HANDLE_INTEGER_STRING && rb_handle_states[slot].type != RB_HANDLE_INTEGER_INTEGER)) return 0;
     int index = rb_handle_integer_key_index(slot, key); if (index < 0) return 0; for (int i = index + 1; i < rb_handle_states[slot].count; ++i) rb_handle_states[slot].records[i - 1] = rb_handle_states[slot].records[i]; --rb_handle_states[slot].count; return 1;
-}
-static int rb_handle_has_string(int handle, const char *key) {
-    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_STRING_STRING || rb_handle_states[slot].type == RB_HANDLE_STRING_INTEGER) && rb_handle_key_index(slot, key) >= 0;
-}
-static int rb_handle_has_integer(int handle, int key) {
-    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_INTEGER_STRING || rb_handle_states[slot].type == RB_HANDLE_INTEGER_INTEGER) && rb_handle_integer_key_index(slot, key) >= 0;
 }
 """;
     /// <summary>
