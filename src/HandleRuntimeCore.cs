@@ -118,8 +118,8 @@ public sealed class HandleRuntimeCore : IRuntimeCore
     /// those candidates is free. Ids are reused only after a wrap, and a handle of 0 or below never
     /// resolves. The string getters return a pointer into the record array, and deletes shift later
     /// records down one place to keep insertion order. A later set, delete or clear on that handle
-    /// can therefore change the text such a pointer shows. The copy variants return the has-key
-    /// result, so 0 means a missing key, a bad handle or a value too long for the buffer. When the
+    /// can therefore change the text such a pointer shows. The copy variants return 0 for a missing
+    /// key, a bad handle, a handle of another type or a value too long for the buffer. When the
     /// value is too long, the output becomes an empty string.
     /// </summary>
     public string GetSourceTemplate(RuntimeCoreContext context) => """
@@ -233,19 +233,15 @@ static int rb_handle_get_ii(int handle, int key) {
     int slot = rb_handle_lookup(handle); if (slot < 0 || rb_handle_states[slot].type != RB_HANDLE_INTEGER_INTEGER) return 0;
     int index = rb_handle_integer_key_index(slot, key); return index < 0 ? 0 : rb_handle_states[slot].records[index].value_integer;
 }
-static int rb_handle_has_string(int handle, const char *key) {
-    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_STRING_STRING || rb_handle_states[slot].type == RB_HANDLE_STRING_INTEGER) && rb_handle_key_index(slot, key) >= 0;
-}
-static int rb_handle_has_integer(int handle, int key) {
-    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_INTEGER_STRING || rb_handle_states[slot].type == RB_HANDLE_INTEGER_INTEGER) && rb_handle_integer_key_index(slot, key) >= 0;
-}
+static int rb_handle_has_string(int handle, const char *key);
+static int rb_handle_has_integer(int handle, int key);
 static int rb_handle_get_ss_copy(int handle, const char *key, char *output, size_t capacity) {
     if (!output || capacity == 0) return 0; const char *value = rb_handle_get_ss(handle, key); size_t length = strlen(value);
-    if (length >= capacity) { output[0] = 0; return 0; } memcpy(output, value, length + 1); return rb_handle_has_string(handle, key);
+    if (length >= capacity) { output[0] = 0; return 0; } memcpy(output, value, length + 1); return rb_handle_has_string(handle, key) && rb_handle_states[rb_handle_lookup(handle)].type == RB_HANDLE_STRING_STRING;
 }
 static int rb_handle_get_is_copy(int handle, int key, char *output, size_t capacity) {
     if (!output || capacity == 0) return 0; const char *value = rb_handle_get_is(handle, key); size_t length = strlen(value);
-    if (length >= capacity) { output[0] = 0; return 0; } memcpy(output, value, length + 1); return rb_handle_has_integer(handle, key);
+    if (length >= capacity) { output[0] = 0; return 0; } memcpy(output, value, length + 1); return rb_handle_has_integer(handle, key) && rb_handle_states[rb_handle_lookup(handle)].type == RB_HANDLE_INTEGER_STRING;
 }
 static int rb_handle_delete_string(int handle, const char *key) {
     int slot = rb_handle_lookup(handle); if (slot < 0 || (rb_handle_states[slot].type != RB_HANDLE_STRING_STRING && rb_handle_states[slot].type != RB_HANDLE_STRING_INTEGER)) return 0;
@@ -254,6 +250,12 @@ static int rb_handle_delete_string(int handle, const char *key) {
 static int rb_handle_delete_integer(int handle, int key) {
     int slot = rb_handle_lookup(handle); if (slot < 0 || (rb_handle_states[slot].type != RB_HANDLE_INTEGER_STRING && rb_handle_states[slot].type != RB_HANDLE_INTEGER_INTEGER)) return 0;
     int index = rb_handle_integer_key_index(slot, key); if (index < 0) return 0; for (int i = index + 1; i < rb_handle_states[slot].count; ++i) rb_handle_states[slot].records[i - 1] = rb_handle_states[slot].records[i]; --rb_handle_states[slot].count; return 1;
+}
+static int rb_handle_has_string(int handle, const char *key) {
+    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_STRING_STRING || rb_handle_states[slot].type == RB_HANDLE_STRING_INTEGER) && rb_handle_key_index(slot, key) >= 0;
+}
+static int rb_handle_has_integer(int handle, int key) {
+    int slot = rb_handle_lookup(handle); return slot >= 0 && (rb_handle_states[slot].type == RB_HANDLE_INTEGER_STRING || rb_handle_states[slot].type == RB_HANDLE_INTEGER_INTEGER) && rb_handle_integer_key_index(slot, key) >= 0;
 }
 """;
     /// <summary>
