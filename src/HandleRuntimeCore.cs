@@ -59,14 +59,13 @@ public sealed class HandleRuntimeCore : IRuntimeCore
                 Procedure(16, 2, number, "Return nonzero if a string key exists.", number, text)
             ]);
         }
-        // Only C receives the buffer-copy functions as separate members. Inside this block c is
-        // always true, so the parameters are always char * and size_t.
+        // Only C receives the buffer-copy functions as separate members.
         if (c)
         {
             members.AddRange(
             [
-                Procedure(12, 4, number, "Copy a string/string value into a caller-provided output buffer.", number, text, c ? "char *" : text, c ? "size_t" : number),
-                Procedure(13, 4, number, "Copy an integer/string value into a caller-provided output buffer.", number, number, c ? "char *" : text, c ? "size_t" : number)
+                Procedure(12, 4, number, "Copy a string/string value into a caller-provided output buffer.", number, text, "char *", "size_t"),
+                Procedure(13, 4, number, "Copy an integer/string value into a caller-provided output buffer.", number, number, "char *", "size_t")
             ]);
         }
         // The type-code values 1 to 3 in these descriptions must match the #define values in the C
